@@ -113,15 +113,16 @@ namespace JalbeFen.Tests
             return Colour(new Icon(AppDomain.CurrentDomain.BaseDirectory + @"\Res\" + res));
         }
 
-        // Runs `action` and tells whether a process running Update.exe showed up during it or in the 2 s after.
+        // Runs `action` and tells whether a new process running Update.exe showed up during it or in the 2 s after.
         static bool StartsUpdate(Action action)
         {
             bool found = false, stop = false;
+            string[] before = Directory.GetDirectories("/proc");
             Thread watch = new Thread(() =>
             {
                 while (!found && !stop)
                 {
-                    foreach (string p in Directory.GetDirectories("/proc"))
+                    foreach (string p in Directory.GetDirectories("/proc").Except(before))
                     {
                         try
                         {
