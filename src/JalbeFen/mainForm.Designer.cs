@@ -35,7 +35,7 @@ namespace JalbeFen
             this.ntfMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.注销ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.退出ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.tm1 = new System.Windows.Forms.Timer(this.components);
+            this.tmFlash = new System.Windows.Forms.Timer(this.components);
             this.ntfMenu.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -79,10 +79,10 @@ namespace JalbeFen
             this.退出ToolStripMenuItem.Text = "退出";
             this.退出ToolStripMenuItem.Click += new System.EventHandler(this.退出ToolStripMenuItem_Click);
             // 
-            // tm1
+            // tmFlash
             // 
-            this.tm1.Interval = 500;
-            this.tm1.Tick += new System.EventHandler(this.tm1_Tick);
+            this.tmFlash.Interval = 500;
+            this.tmFlash.Tick += new System.EventHandler(this.tmFlash_Tick);
             // 
             // mainForm
             // 
@@ -106,7 +106,7 @@ namespace JalbeFen
         #endregion
         private System.Windows.Forms.WebBrowser wbMain;
         private System.Windows.Forms.NotifyIcon ntfIcon;
-        private System.Windows.Forms.Timer tm1;
+        private System.Windows.Forms.Timer tmFlash;
         private System.Windows.Forms.ContextMenuStrip ntfMenu;
         private System.Windows.Forms.ToolStripMenuItem 退出ToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem 注销ToolStripMenuItem;

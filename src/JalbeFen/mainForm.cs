@@ -81,9 +81,9 @@ namespace JalbeFen
 
         public void BeginFlash()
         {
-            if (!Visible && !tm1.Enabled)
+            if (!Visible && !tmFlash.Enabled)
             {
-                tm1.Enabled = true;
+                tmFlash.Enabled = true;
                 sp.PlayLooping();
             }
             else if (Visible)
@@ -94,7 +94,7 @@ namespace JalbeFen
             }
         }
 
-        private void tm1_Tick(object sender, EventArgs e)
+        private void tmFlash_Tick(object sender, EventArgs e)
         {
             if (i == 0)
             {
@@ -160,7 +160,7 @@ namespace JalbeFen
         {
             if (e.Button == MouseButtons.Left)
             {
-                tm1.Enabled = false;
+                tmFlash.Enabled = false;
                 sp.Stop();
                 ntfIcon.Icon = new Icon(AppDomain.CurrentDomain.BaseDirectory + @"\Res\favicon.ico");
                 WindowState = FormWindowState.Maximized;
@@ -173,7 +173,7 @@ namespace JalbeFen
         private void 注销ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             wbMain.Url = new Uri(url + "login?act=out");
-            tm1.Enabled = false;
+            tmFlash.Enabled = false;
             sp.Stop();
             ntfIcon.Icon = new Icon(AppDomain.CurrentDomain.BaseDirectory + @"\Res\favicon.ico");
             WindowState = FormWindowState.Maximized;

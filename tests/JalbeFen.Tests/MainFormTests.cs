@@ -92,7 +92,7 @@ namespace JalbeFen.Tests
 
         bool Flashing
         {
-            get { return Field<Timer>("tm1").Enabled; }
+            get { return Field<Timer>("tmFlash").Enabled; }
         }
 
         static void Pump(int ms)
