@@ -14,7 +14,7 @@ namespace JalbeFen
     {
         public readonly string url = "http://app.example/";
 
-        int i = 0; //icon index
+        int iconIndex = 0;
         bool isExit = false;
 
         public mainForm()
@@ -96,15 +96,15 @@ namespace JalbeFen
 
         private void tmFlash_Tick(object sender, EventArgs e)
         {
-            if (i == 0)
+            if (iconIndex == 0)
             {
                 ntfIcon.Icon = new Icon(AppDomain.CurrentDomain.BaseDirectory + @"\Res\favicon.ico");
-                i = 1;
+                iconIndex = 1;
             }
             else
             {
                 ntfIcon.Icon = new Icon(AppDomain.CurrentDomain.BaseDirectory + @"\Res\favicon1.ico");
-                i = 0;
+                iconIndex = 0;
             }
         }
 
